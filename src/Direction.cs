@@ -4,6 +4,7 @@
 /// </summary>
 public static class Direction
 {
+    public const int None = 0;
     public const int Clockwise = -1;
     public const int Anticlockwise = 1;
     public const int Right = 0;

@@ -21,9 +21,7 @@ public class PlayerPrefsController : MonoBehaviour
     }
 
     public int GetClearedStage(){
-        // This returns the stage count from ProjectController, not the value stored under
-        // ClearedStage.
-        return projectController.StageNum;
+        return PlayerPrefs.GetInt(ClearedStage,0);
     }
     public void SetClearedStage(int index){
         PlayerPrefs.SetInt(ClearedStage,index);

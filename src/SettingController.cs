@@ -37,7 +37,7 @@ public class SettingController : MonoBehaviour
     }
 
     void InitControllMethodButton(){
-        if(gameController.ControllMethod){
+        if(gameController.GetControllMethod()){
             SetButtonControll();
         }else{
             SetFlickControll();
