@@ -46,7 +46,7 @@ namespace UnityEngine
             }
             foreach (var behaviour in behaviours.ToArray())
             {
-                if (behaviour.started && !behaviour.destroyed && behaviour.gameObject.activeInHierarchy) Send(behaviour, "Update");
+                if (behaviour.started && behaviour.gameObject.activeInHierarchy) Send(behaviour, "Update");
             }
             var resuming = waiting;
             waiting = new List<Coroutine>();

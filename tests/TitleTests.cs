@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using SVGImporter;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using static Play;
 
