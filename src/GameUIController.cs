@@ -46,7 +46,7 @@ public class GameUIController : MonoBehaviour
         Quaternion angle = Quaternion.Euler(0, 0, currentPlayerBottom * 90);
         Quaternion target = Quaternion.Euler(0, 0, gameController.PlayerBottom * 90);
         // Lerps 30% of the way each frame until within 0.1 degrees, then snaps to the target.
-        while (Mathf.Abs(angle.eulerAngles.z - target.eulerAngles.z) > 0.1f)
+        while (Mathf.Abs(Mathf.DeltaAngle(angle.eulerAngles.z, target.eulerAngles.z)) > 0.1f)
         {
             angle = Quaternion.Lerp(angle, target, 0.3f);
             gameController.TurnRightButton.gameObject.GetComponent<RectTransform>().rotation = angle;

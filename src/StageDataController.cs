@@ -626,9 +626,9 @@ public class StageDataController : MonoBehaviour
                 // Removing without i++ means the next entry is checked at this same index.
                 gameController.AllObjects.Remove(gameController.AllObjects[i]);
             } else {
-                // counter advances for removed entries too, so the shift runs against original
-                // indexes.
-                idShiftVal[i] = counter;
+                // counter advances for removed entries too, so it is the original index, and the
+                // map takes it to the new index.
+                idShiftVal[counter] = i;
                 i++;
             }
             counter++;

@@ -713,9 +713,9 @@ public class StageViewController : MonoBehaviour
         Quaternion angle = PlayerEyes[0].transform.rotation;
         Quaternion secondAngle = Quaternion.Euler(0, 0, dir);
 
-        // Compares Euler z values, so a turn across the 0/360 seam has a large difference until
-        // the angles meet.
-        while (Mathf.Abs(angle.eulerAngles.z - secondAngle.eulerAngles.z) > 3)
+        // Compares Euler z values by their shortest difference, so a turn across the 0/360 seam
+        // ends as soon as any other.
+        while (Mathf.Abs(Mathf.DeltaAngle(angle.eulerAngles.z, secondAngle.eulerAngles.z)) > 3)
         {
             angle = Quaternion.Lerp(angle, secondAngle, 0.3f);
             foreach (GameObject eye in PlayerEyes)

@@ -139,6 +139,13 @@ namespace UnityEngine
         public static float Sin(float f) => (float)Math.Sin(f);
         internal static float Clamp01(float value) => Math.Clamp(value, 0f, 1f);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+
+        /// <summary>The shortest turn from current to target, in degrees within [-180, 180].</summary>
+        public static float DeltaAngle(float current, float target)
+        {
+            float delta = ((target - current) % 360 + 360) % 360;
+            return delta > 180 ? delta - 360 : delta;
+        }
     }
 
     public static class Random

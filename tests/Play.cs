@@ -37,6 +37,15 @@ public static class Play
         return said;
     }
 
+    /// <summary>Taps the button and steps frames until the player takes input again; returns the frames.</summary>
+    public static int Tap(this Scene scene, UnityEngine.UI.Button button)
+    {
+        button.onClick.Invoke();
+        int frames = 0;
+        do UnityEngine.Engine.Frame(); while (scene.Game.IsPlayerMoving && ++frames < 1000);
+        return frames;
+    }
+
     public static string[] Times(int n, string command) => Enumerable.Repeat(command, n).ToArray();
 
     /// <summary>What the program prints on standard output (the sound stand-in) while it runs.</summary>

@@ -12,9 +12,17 @@ public class StageTests
         scene.Do(GameStart);
         Assert.Contains("player 10,11 bottom 0", scene.Do(Right));
         Assert.Contains("player 9,11 bottom 0", scene.Do(Left));
+        // Turned in quick succession, the eyes end on the last turn's side.
+        scene.Tap(scene.Game.TurnRightButton);
+        scene.Tap(scene.Game.TurnLeftButton);
+        while (Engine.Busy) Engine.Frame();
+        Assert.Equal(180, scene.Game.PlayerEyeDirection);
         // Past the platform's end the player rounds the corner onto its side.
         Assert.Contains("player 16,10 bottom 3", scene.Do(Times(7, Right)));
         Assert.Equal(270f, scene.Game.DropButton.GetComponent<RectTransform>().rotation.eulerAngles.z, 0.01f);
+        // Turning back across 0/360 degrees frees the controls as soon as turning away does.
+        int back = scene.Tap(scene.Game.TurnLeftButton);
+        Assert.Equal(scene.Tap(scene.Game.TurnRightButton), back);
     }
 
     [Fact]

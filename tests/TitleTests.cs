@@ -75,5 +75,17 @@ public class TitleTests
         Assert.Contains("sound SE_Wood", heard);
         Assert.Equal(1, scene.Game.GetComponent<StageViewController>().Goal.GetComponent<SVGRenderer>().sortingOrder);
         Assert.Equal(scene.Game.AllObjects.Count, scene.Game.GetComponent<StageGenerator>().ObjectContainer.Cast<Transform>().Count());
+
+        // Compressing the ids after an object is gone keeps each cell on its own object.
+        var game = scene.Game;
+        var objects = game.AllObjects;
+        var cells = Enumerable.Range(game.Padding, game.StageSizeW - 2 * game.Padding)
+            .SelectMany(x => Enumerable.Range(game.Padding, game.StageSizeH - 2 * game.Padding).Select(y => (x, y)))
+            .Where(c => game.ObjectData[c.x, c.y].type != 0 && game.ObjectData[c.x, c.y].id > 0)
+            .ToDictionary(c => c, c => objects[game.ObjectData[c.x, c.y].id]);
+        UnityEngine.Object.Destroy(objects[0]);
+        Engine.Frame();
+        game.GetComponent<StageDataController>().CompressObjectID();
+        Assert.All(cells, c => Assert.Same(c.Value, objects[game.ObjectData[c.Key.x, c.Key.y].id]));
     }
 }
