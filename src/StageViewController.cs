@@ -285,7 +285,6 @@ public class StageViewController : MonoBehaviour
         gameController.SetPlayer();
 
         Vector2 targetPos = Player.transform.localPosition;
-        targetPos = Player.transform.localPosition;
         // Drops from y = 10 above the target computed by SetPlayer.
         Player.transform.localPosition = new Vector2(Player.transform.localPosition.x + Random.Range(-0.3f, 0.3f), 10);
 
@@ -359,7 +358,7 @@ public class StageViewController : MonoBehaviour
         float speed = 0.01f;
         // Fades by 20 percent each frame while spinning 5 degrees and rising faster; the scale and
         // alpha are reset at the end for reuse.
-        while (alpha - 0 > 0.05f)
+        while (alpha > 0.05f)
         {
             rotation.z += 5;
             Goal.transform.localRotation = Quaternion.Euler(rotation);
@@ -458,7 +457,7 @@ public class StageViewController : MonoBehaviour
     public IEnumerator SetObject(int id, int posX, int posY, int dir, bool rotate, int rposX, int rposY, int rdir)
     {
         Vector2 position;
-        var angle = new Vector3(0, 0, (dir) * 90);
+        var angle = new Vector3(0, 0, dir * 90);
         position.x = -gameController.StageSizeW * gameController.RectSize / 2 + posX * gameController.RectSize;
         position.y = -gameController.StageSizeH * gameController.RectSize / 2 + posY * gameController.RectSize;
         if (dir == 1) position.x += gameController.RectSize;
@@ -486,7 +485,6 @@ public class StageViewController : MonoBehaviour
     public IEnumerator RotatePlayer(int dir, int angle, float px, float py, int playerX, int playerY)
     {
         Vector2 root = PlayerImageHolder.transform.position;
-        Quaternion anlgerr = PlayerImageHolder.transform.rotation;
         Player.transform.localPosition = new Vector2(px, py);
         // Moves the player to (px, py) while the image stays in place, so the rotation turns
         // around that point.
@@ -708,8 +706,6 @@ public class StageViewController : MonoBehaviour
 
     public IEnumerator RotatePlayerEyes(int dir)
     {
-        int prvDir = gameController.PlayerEyeDirection;
-
         Quaternion angle = PlayerEyes[0].transform.rotation;
         Quaternion secondAngle = Quaternion.Euler(0, 0, dir);
 
