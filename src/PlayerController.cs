@@ -44,8 +44,8 @@ public class PlayerController : MonoBehaviour
         int PlayerPosY = gameController.PlayerY;
 
         //古い場所を初期化
-        gameController.StageData[PlayerPosX, PlayerPosY].type = 0;
-        gameController.ObjectData[PlayerPosX, PlayerPosY].type = 0;
+        gameController.StageData[PlayerPosX, PlayerPosY].type = ObjID.None;
+        gameController.ObjectData[PlayerPosX, PlayerPosY].type = ObjID.None;
 
 
         //プレイヤーの初期位置
@@ -375,8 +375,8 @@ public class PlayerController : MonoBehaviour
         }
 
         //新しい場所に代入
-        gameController.StageData[PlayerPosX, PlayerPosY].type = 8;
-        gameController.ObjectData[PlayerPosX, PlayerPosY].type = 0;//object
+        gameController.StageData[PlayerPosX, PlayerPosY].type = ObjID.Player;
+        gameController.ObjectData[PlayerPosX, PlayerPosY].type = ObjID.None;//object
         gameController.PlayerX = PlayerPosX;
         gameController.PlayerY = PlayerPosY;
 
@@ -409,9 +409,9 @@ public class PlayerController : MonoBehaviour
             case 0:
                 // Not standing on type 3 means no slide. The coroutine ends here, and MovePlayer
                 // clears the moving flag.
-                if(gameController.StageData[gameController.PlayerX, gameController.PlayerY - 1].type != 3) yield break;
+                if(gameController.StageData[gameController.PlayerX, gameController.PlayerY - 1].type != ObjID.Ice) yield break;
                 nextX = gameController.PlayerX;
-                while (!gameController.StageData[nextX - dir, gameController.PlayerY].isWall && gameController.StageData[nextX - dir, gameController.PlayerY - 1].type == 3)
+                while (!gameController.StageData[nextX - dir, gameController.PlayerY].isWall && gameController.StageData[nextX - dir, gameController.PlayerY - 1].type == ObjID.Ice)
                 {
                     // For a bottom of 0 the step is -dir in x. The direction in each case follows
                     // the bottom, so the slide keeps the same on-screen sense.
@@ -424,9 +424,9 @@ public class PlayerController : MonoBehaviour
                 print(gameController.PlayerX + " " + gameController.StageData[gameController.PlayerX, gameController.PlayerY].type);
                 break;
             case 1:
-                if(gameController.StageData[gameController.PlayerX + 1, gameController.PlayerY].type != 3) yield break;
+                if(gameController.StageData[gameController.PlayerX + 1, gameController.PlayerY].type != ObjID.Ice) yield break;
                 nextY = gameController.PlayerY;
-                while (!gameController.StageData[gameController.PlayerX, nextY - dir].isWall && gameController.StageData[gameController.PlayerX + 1, nextY - dir].type == 3)
+                while (!gameController.StageData[gameController.PlayerX, nextY - dir].isWall && gameController.StageData[gameController.PlayerX + 1, nextY - dir].type == ObjID.Ice)
                 {
                     nextY -= dir;
                 }
@@ -435,9 +435,9 @@ public class PlayerController : MonoBehaviour
                 gameController.PlayerY = nextY;
                 break;
             case 2:
-                if(gameController.StageData[gameController.PlayerX, gameController.PlayerY + 1].type != 3) yield break;
+                if(gameController.StageData[gameController.PlayerX, gameController.PlayerY + 1].type != ObjID.Ice) yield break;
                 nextX = gameController.PlayerX;
-                while (!gameController.StageData[nextX + dir, gameController.PlayerY].isWall && gameController.StageData[nextX + dir, gameController.PlayerY + 1].type == 3)
+                while (!gameController.StageData[nextX + dir, gameController.PlayerY].isWall && gameController.StageData[nextX + dir, gameController.PlayerY + 1].type == ObjID.Ice)
                 {
                     nextX += dir;
                 }
@@ -446,9 +446,9 @@ public class PlayerController : MonoBehaviour
                 gameController.PlayerX = nextX;
                 break;
             case 3:
-                if(gameController.StageData[gameController.PlayerX - 1, gameController.PlayerY].type != 3) yield break;
+                if(gameController.StageData[gameController.PlayerX - 1, gameController.PlayerY].type != ObjID.Ice) yield break;
                 nextY = gameController.PlayerY;
-                while (!gameController.StageData[gameController.PlayerX, nextY + dir].isWall && gameController.StageData[gameController.PlayerX - 1, nextY + dir].type == 3)
+                while (!gameController.StageData[gameController.PlayerX, nextY + dir].isWall && gameController.StageData[gameController.PlayerX - 1, nextY + dir].type == ObjID.Ice)
                 {
                     nextY += dir;
                 }
@@ -627,7 +627,7 @@ public class PlayerController : MonoBehaviour
         {
             // A type 5 block with a direction set does nothing, and the move ends at once. Only a
             // switch with Direction.None turns the whole stage.
-            case 5:
+            case ObjID.Overturn:
                 if (rotateData[nx, ny - 1].switchDirection != Direction.None)
                 {
                     gameController.IsPlayerMoving = false;
@@ -644,7 +644,7 @@ public class PlayerController : MonoBehaviour
                 yield break;
             // Type 4 breaks. From here on the code works in the untransformed StageData, which is
             // why the coordinates are reset to the real player position.
-            case 4:
+            case ObjID.BreakableStone:
             {
                 //落ちていく物体を表すブロックを取得
                 int id = rotateData[nx, ny - 1].id;
@@ -725,14 +725,14 @@ public class PlayerController : MonoBehaviour
                 yield break;
             }
             // Type 2 is a T block. It is told apart from other blocks of the same type by its id.
-            case 2:
+            case ObjID.Stone:
             {
                 // No cell of the same block beside the one underfoot means the block stands
                 // upright in this frame. It then just drops straight down as one column.
                 if ((rotateData[nx - 1, ny - 1].id != rotateData[nx, ny - 1].id
-                     || rotateData[nx - 1, ny - 1].type != 2)
+                     || rotateData[nx - 1, ny - 1].type != ObjID.Stone)
                     && (rotateData[nx + 1, ny - 1].id != rotateData[nx, ny - 1].id
-                        || rotateData[nx + 1, ny - 1].type != 2))
+                        || rotateData[nx + 1, ny - 1].type != ObjID.Stone))
                 {
                     //Tブロックはない
                     int id = rotateData[nx, ny - 1].id; //Tブロックの固有Id
@@ -742,7 +742,7 @@ public class PlayerController : MonoBehaviour
                     // Walks down from the cell underfoot to the lowest cell of the same block. tNy
                     // ends one below that, and the increment after the loop puts it back.
                     while (tNy >= 0 //盤面の外に出ないか調べる
-                           && rotateData[nx, tNy].type == 2 //Tブロックか調べる
+                           && rotateData[nx, tNy].type == ObjID.Stone //Tブロックか調べる
                            && rotateData[nx, tNy].id == id) //Idが一致しているか調べる
                     {
                         tNy--; //上方向に移動する。
@@ -784,10 +784,10 @@ public class PlayerController : MonoBehaviour
 
                     //オブジェクトの移動先のデータを保存する
                     moveObjData.Add(new GameController.MoveObjData(
-                        new GameController.Obj(2, id, nx, notBlock, addY, ny - tNy, 0, 0), 0, 0, -1, false));
+                        new GameController.Obj(ObjID.Stone, id, nx, notBlock, addY, ny - tNy, 0, 0), 0, 0, -1, false));
 
                     //元々あった場所を記録する
-                    oldObjPos.Add(new GameController.Obj(2, id, nx, tNy, addY, ny - tNy, 0, 0));
+                    oldObjPos.Add(new GameController.Obj(ObjID.Stone, id, nx, tNy, addY, ny - tNy, 0, 0));
 
                     //落ちた後の新しいプレイヤーの座標
                     ny -= (tNy - notBlock);
@@ -810,7 +810,7 @@ public class PlayerController : MonoBehaviour
                     int rcNx = nx; //左方向に調べる座標
                     int id = rotateData[nx, ny - 1].id;
 
-                    while (rotateData[lNx, ny - 1].type == 2
+                    while (rotateData[lNx, ny - 1].type == ObjID.Stone
                            && rotateData[lNx, ny - 1].id == id)
                     {
                         lNx--;
@@ -818,7 +818,7 @@ public class PlayerController : MonoBehaviour
 
                     lNx++;
 
-                    while (rotateData[rNx, ny - 1].type == 2
+                    while (rotateData[rNx, ny - 1].type == ObjID.Stone
                            && rotateData[rNx, ny - 1].id == id)
                     {
                         rNx++;
@@ -826,7 +826,7 @@ public class PlayerController : MonoBehaviour
 
                     rNx--;
 
-                    while (rotateData[lcNx, ny - 1].type == 2
+                    while (rotateData[lcNx, ny - 1].type == ObjID.Stone
                            && rotateData[lcNx, ny - 1].id == id)
                     {
                         if (rotateData[lcNx, ny - 2].isWall)
@@ -838,7 +838,7 @@ public class PlayerController : MonoBehaviour
                         lcNx++;
                     }
 
-                    while (rotateData[rcNx, ny - 1].type == 2
+                    while (rotateData[rcNx, ny - 1].type == ObjID.Stone
                            && rotateData[rcNx, ny - 1].id == id)
                     {
                         if (rotateData[rcNx, ny - 2].isWall)
@@ -885,10 +885,10 @@ public class PlayerController : MonoBehaviour
 
                         //オブジェクトの移動先のデータを保存する
                         moveObjData.Add(new GameController.MoveObjData(
-                            new GameController.Obj(2, id, lNx, newY, 0, rNx - lNx + 1, 0, 0), 0, 0, -1, false));
+                            new GameController.Obj(ObjID.Stone, id, lNx, newY, 0, rNx - lNx + 1, 0, 0), 0, 0, -1, false));
 
                         //元々あった場所を記録する
-                        oldObjPos.Add(new GameController.Obj(2, id, lNx, ny - 1, 0, rNx - lNx + 1, 0, 0));
+                        oldObjPos.Add(new GameController.Obj(ObjID.Stone, id, lNx, ny - 1, 0, rNx - lNx + 1, 0, 0));
 
                         // ReSharper disable once ConditionIsAlwaysTrueOrFalse
                         if (newY != ny - 1)
@@ -924,7 +924,7 @@ public class PlayerController : MonoBehaviour
                         {
                             for (int y = ny - 1; y >= lRotateNy; y--)
                             {
-                                if (rotateData[x, y].type == 2
+                                if (rotateData[x, y].type == ObjID.Stone
                                     && rotateData[x, y].id == id)
                                 {
                                     continue;
@@ -956,7 +956,7 @@ public class PlayerController : MonoBehaviour
                         {
                             for (int y = ny - 1; y <= ny - 1 + (rcNx - lNx); y++)
                             {
-                                if (rotateData[x, y].type == 2
+                                if (rotateData[x, y].type == ObjID.Stone
                                     && rotateData[x, y].id == id)
                                 {
                                     continue;
@@ -987,11 +987,11 @@ public class PlayerController : MonoBehaviour
 
                         //オブジェクトの移動先のデータを保存する
                         moveObjData.Add(new GameController.MoveObjData(
-                            new GameController.Obj(2, id, lRotateNx, lRotateNy, 1, rNx - lNx + 1, 0, 0),
+                            new GameController.Obj(ObjID.Stone, id, lRotateNx, lRotateNy, 1, rNx - lNx + 1, 0, 0),
                             rcNx + 1, ny - 1, -1, true));
 
                         //元々あった場所を記録する
-                        oldObjPos.Add(new GameController.Obj(2, id, lNx, ny - 1, 0, rNx - lNx + 1, 0, 0));
+                        oldObjPos.Add(new GameController.Obj(ObjID.Stone, id, lNx, ny - 1, 0, rNx - lNx + 1, 0, 0));
 
                         // The player rides the block. It ends at the height matching its old
                         // offset from the right end, and PlayerBottom turns one step.
@@ -1020,7 +1020,7 @@ public class PlayerController : MonoBehaviour
                         {
                             for (int y = ny - 1; y >= rRotateNy; y--)
                             {
-                                if (rotateData[x, y].type == 2
+                                if (rotateData[x, y].type == ObjID.Stone
                                     && rotateData[x, y].id == id)
                                 {
                                     continue;
@@ -1050,7 +1050,7 @@ public class PlayerController : MonoBehaviour
                         {
                             for (int y = ny - 1; y <= ny - 1 + (rNx - lcNx); y++)
                             {
-                                if (rotateData[x, y].type == 2
+                                if (rotateData[x, y].type == ObjID.Stone
                                     && rotateData[x, y].id == id)
                                 {
                                     continue;
@@ -1081,11 +1081,11 @@ public class PlayerController : MonoBehaviour
 
                         //オブジェクトの移動先のデータを保存する
                         moveObjData.Add(new GameController.MoveObjData(
-                            new GameController.Obj(2, id, arrayNx, rRotateNy, 1, rNx - lNx + 1, 0, 0),
+                            new GameController.Obj(ObjID.Stone, id, arrayNx, rRotateNy, 1, rNx - lNx + 1, 0, 0),
                             lcNx, ny - 1, 1, true));
 
                         //元々あった場所を記録する
-                        oldObjPos.Add(new GameController.Obj(2, id, lNx, ny - 1, 0, rNx - lNx + 1, 0, 0));
+                        oldObjPos.Add(new GameController.Obj(ObjID.Stone, id, lNx, ny - 1, 0, rNx - lNx + 1, 0, 0));
 
                         ny = rRotateNy + (nx - lNx);
                         nx = arrayNx - 1;
@@ -1333,7 +1333,7 @@ public class PlayerController : MonoBehaviour
         // old anchor is not wiped out.
         for (int i = 0; i < moveObjData.Count; i++)
         {
-            gameController.ObjectData[oldObjPos[i].x, oldObjPos[i].y].type = 0;
+            gameController.ObjectData[oldObjPos[i].x, oldObjPos[i].y].type = ObjID.None;
             gameController.ObjectData[moveObjData[i].obj.x, moveObjData[i].obj.y] = moveObjData[i].obj;
         }
 

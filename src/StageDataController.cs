@@ -16,21 +16,21 @@ public class StageDataController : MonoBehaviour
         IsWall = new bool[100];
 
         // grass4: 1
-        IsWall[1] = true;
+        IsWall[ObjID.Brick] = true;
         //grass1: 2
-        IsWall[2] = true;
+        IsWall[ObjID.Stone] = true;
         //brick: 3
-        IsWall[3] = true;
+        IsWall[ObjID.Ice] = true;
 
         //stone_wall: 4
-        IsWall[4] = true;
+        IsWall[ObjID.BreakableStone] = true;
         //stone_floor: 5
-        IsWall[5] = true;
+        IsWall[ObjID.Overturn] = true;
 
         //grass5: 92
-        IsWall[92] = true;
+        IsWall[ObjID.Stopper] = true;
         //grass3: 82
-        IsWall[82] = true;
+        IsWall[ObjID.BanWall] = true;
     }
 
     /// <summary>
@@ -52,12 +52,12 @@ public class StageDataController : MonoBehaviour
             for(int j = 0; j < h; j++){
                 // Type 8 is the player and type 9 the goal; each must appear or the editor is
                 // paused below.
-                if(gameController.ObjectData[i,j].type == 8){
+                if(gameController.ObjectData[i,j].type == ObjID.Player){
                     isPlayerSet = true;
                     gameController.PlayerX = i;
                     gameController.PlayerY = j;
                 }
-                if(gameController.ObjectData[i,j].type == 9){
+                if(gameController.ObjectData[i,j].type == ObjID.Goal){
                     isGoalSet = true;
                     gameController.GoalX = i;
                     gameController.GoalY = j;
@@ -65,7 +65,7 @@ public class StageDataController : MonoBehaviour
 
                 // Type 1 spans are moved from ObjectData into StageData cells, then cleared so
                 // bricks can be rebuilt below.
-                if(gameController.ObjectData[i,j].type == 1){
+                if(gameController.ObjectData[i,j].type == ObjID.Brick){
                     if(gameController.ObjectData[i,j].direction == 0){
                         // A span of size 3 at (2,5) with direction 0 marks (2,5), (3,5) and (4,5);
                         // direction 1 runs along y.
@@ -77,7 +77,7 @@ public class StageDataController : MonoBehaviour
                             gameController.StageData[i,y].type = gameController.ObjectData[i,j].type;
                         }
                     }
-                    gameController.ObjectData[i,j].type = 0;
+                    gameController.ObjectData[i,j].type = ObjID.None;
                 }
             }
         }
@@ -97,7 +97,7 @@ public class StageDataController : MonoBehaviour
         var brickData = GenerateBrickData(gameController.StageData);
         for(int i = 0; i < w; i++){
             for(int j = 0; j < h; j++){
-                if(brickData[i,j].type == 1){
+                if(brickData[i,j].type == ObjID.Brick){
                     gameController.ObjectData[i,j] = brickData[i,j];
                     // Coordinates are written after the copy into ObjectData, so only the
                     // AddObjectData entry gets them here; SetStageData fills the grid's copy
@@ -118,13 +118,13 @@ public class StageDataController : MonoBehaviour
         for(int i = 0; i < gameController.StageSizeW; i++){
             for(int j = 0; j < gameController.StageSizeH; j++){
                 int type = gameController.ObjectData[i,j].type;
-                if(type == 9 && !takeOver){
+                if(type == ObjID.Goal && !takeOver){
                     GameController.Obj tmp = gameController.ObjectData[i,j];
-                    tmp.type = 4;
+                    tmp.type = ObjID.BreakableStone;
                     gameController.AddObjectData.Add(tmp);
                 }
                 // Types 0, 1, 8, 9 and 81 are not queued here; type 1 bricks were queued above.
-                if(type != 0 && type != 1 && type != 8 && type != 9 && type != 81){
+                if(type != ObjID.None && type != ObjID.Brick && type != ObjID.Player && type != ObjID.Goal && type != ObjID.Ban){
                     gameController.AddObjectData.Add(gameController.ObjectData[i,j]);
                 }
             }
@@ -139,17 +139,17 @@ public class StageDataController : MonoBehaviour
         for(int i = 0; i < gameController.StageSizeW; i++){
             for(int j = 0; j < gameController.StageSizeH; j++){
                 // Reads PreObjectData, so a caller must set it before this runs.
-                bool flag = gameController.PreObjectData[i,j].type == 1;
+                bool flag = gameController.PreObjectData[i,j].type == ObjID.Brick;
                 if(flag){
                     if(gameController.PreObjectData[i,j].direction == 0){
                         for(int tmp = i; tmp < i + gameController.PreObjectData[i,j].size; tmp++){
-                            if(gameController.StageData[tmp,j].type != 1){ //変形につかわれていたら、消す
+                            if(gameController.StageData[tmp,j].type != ObjID.Brick){ //変形につかわれていたら、消す
                                 flag = false;
                             }
                         }
                     } else {
                         for(int tmp = j; tmp < j + gameController.PreObjectData[i,j].size; tmp++){
-                            if(gameController.StageData[i,tmp].type != 1){
+                            if(gameController.StageData[i,tmp].type != ObjID.Brick){
                                 flag = false;
                             }
                         }
@@ -158,7 +158,7 @@ public class StageDataController : MonoBehaviour
                 
                 if(!flag){
                     // Empty, player and goal cells have no object to delete.
-                    if(gameController.PreObjectData[i,j].type != 0 && gameController.PreObjectData[i,j].type != 8 && gameController.PreObjectData[i,j].type != 9){
+                    if(gameController.PreObjectData[i,j].type != ObjID.None && gameController.PreObjectData[i,j].type != ObjID.Player && gameController.PreObjectData[i,j].type != ObjID.Goal){
                         gameController.DeleteObjectID.Add(gameController.PreObjectData[i,j].id);
                     }
                 } else {
@@ -167,11 +167,11 @@ public class StageDataController : MonoBehaviour
                     gameController.ObjectData[i,j] = gameController.PreObjectData[i,j];
                     if(gameController.PreObjectData[i,j].direction == 0){
                         for(int tmp = i; tmp < i + gameController.PreObjectData[i,j].size; tmp++){
-                            gameController.StageData[tmp,j].type = 0;
+                            gameController.StageData[tmp,j].type = ObjID.None;
                         }
                     } else {
                         for(int tmp = j; tmp < j + gameController.PreObjectData[i,j].size; tmp++){
-                            gameController.StageData[i,tmp].type = 0;
+                            gameController.StageData[i,tmp].type = ObjID.None;
                         }
                     }
                 }
@@ -195,14 +195,14 @@ public class StageDataController : MonoBehaviour
         for(int i = gameController.Padding; i < gameController.StageSizeW - gameController.Padding; i++){
             // Floor is TitleFloorPosition rows thick, starting at Padding.
             for(int j = gameController.Padding; j < gameController.TitleFloorPosition + gameController.Padding; j++){
-                gameController.StageData[i, j].type = 1;
+                gameController.StageData[i, j].type = ObjID.Brick;
             }
             int startPoint = gameController.StageSizeH - gameController.Padding - 1;
             // Ceiling depth repeats every 4 columns of world x: the remainders 0,1,2,3 give scale
             // 4,3,4,5, so 7,6,7,8 rows are filled.
             int scale = Mathf.Abs((gameController.TitlePlayerPosX+i)%4-1) + 3;
             for(int j = startPoint; j > startPoint - scale - 3; j--){
-                gameController.StageData[i, j].type = 1;
+                gameController.StageData[i, j].type = ObjID.Brick;
             }
         }
 
@@ -210,12 +210,12 @@ public class StageDataController : MonoBehaviour
             // Range(1,6) gives 1 to 5, so % 3 yields 1,2,0,1,2; walls are 0 to 2 cells thin.
             int wallThickness = Random.Range(1,6) % 3;
             for(int j = gameController.Padding; j < wallThickness + gameController.Padding; j++){
-                gameController.StageData[j, i].type = 0;
+                gameController.StageData[j, i].type = ObjID.None;
             }
 
             wallThickness = Random.Range(1,6) %3;
             for(int j = gameController.StageSizeW - 1 - gameController.Padding; j > gameController.StageSizeW - 1 - wallThickness - gameController.Padding; j--){
-                gameController.StageData[j, i].type = 0;
+                gameController.StageData[j, i].type = ObjID.None;
             }
         }   
 
@@ -234,7 +234,7 @@ public class StageDataController : MonoBehaviour
         // ステージ生成
         for(int i = 0; i < gameController.StageSizeW; i++){
             for(int j = 0; j < gameController.StageSizeH; j++){
-                if(brickData[i,j].type == 1){
+                if(brickData[i,j].type == ObjID.Brick){
                     gameController.ObjectData[i,j] = brickData[i,j];
                     brickData[i,j].x = i;
                     brickData[i,j].y = j;
@@ -244,7 +244,7 @@ public class StageDataController : MonoBehaviour
         }
 
         // Set after bricks are placed so the player cell is not taken by a brick.
-        gameController.ObjectData[gameController.PlayerX, gameController.PlayerY].type = 8;
+        gameController.ObjectData[gameController.PlayerX, gameController.PlayerY].type = ObjID.Player;
 
         // ゲートの生成;
         for(int i = 0; i < gameController.StageNum; i++){
@@ -254,7 +254,7 @@ public class StageDataController : MonoBehaviour
                 gameController.ObjectData[
                     gameController.GameGatePos[i] + gameController.Padding - gameController.TitlePlayerPosX, 
                     gameController.TitleFloorPosition + gameController.Padding
-                ].type = 91;
+                ].type = ObjID.Gate;
                 gameController.ObjectData[
                     gameController.GameGatePos[i] + gameController.Padding - gameController.TitlePlayerPosX, 
                     gameController.TitleFloorPosition + gameController.Padding
@@ -272,7 +272,7 @@ public class StageDataController : MonoBehaviour
             flagPos = gameController.GameGatePos[gameController.ClearedStageIndex] + 2;
         }
         if(gameController.TitlePlayerPosX <= flagPos && flagPos < gameController.TitlePlayerPosX + gameController.StageSizeW - gameController.Padding * 2){
-            gameController.ObjectData[flagPos + gameController.Padding - gameController.TitlePlayerPosX, gameController.Padding + gameController.TitleFloorPosition].type = 92;
+            gameController.ObjectData[flagPos + gameController.Padding - gameController.TitlePlayerPosX, gameController.Padding + gameController.TitleFloorPosition].type = ObjID.Stopper;
         }
 
         SetStageData();
@@ -281,10 +281,10 @@ public class StageDataController : MonoBehaviour
             for(int j = 0; j < gameController.StageSizeH; j++){
                 int type = gameController.ObjectData[i,j].type;
                 if(
-                    type != 0 && 
-                    type != 1 && 
-                    type != 8 && 
-                    type != 9
+                    type != ObjID.None && 
+                    type != ObjID.Brick && 
+                    type != ObjID.Player && 
+                    type != ObjID.Goal
                 ){
                     gameController.AddObjectData.Add(gameController.ObjectData[i,j]);
                 }
@@ -292,7 +292,7 @@ public class StageDataController : MonoBehaviour
         }
 
         // Selects the gate when the player starts on one.
-        if(gameController.ObjectData[gameController.PlayerX, gameController.PlayerY].type == 91){
+        if(gameController.ObjectData[gameController.PlayerX, gameController.PlayerY].type == ObjID.Gate){
             gameController.SelectedStageIndex = gameController.ObjectData[gameController.PlayerX, gameController.PlayerY].gateID;
         }
     }
@@ -335,7 +335,7 @@ public class StageDataController : MonoBehaviour
     void GenarateBrickData(int brickSize, int stageSizeW, int stageSizeH, ref GameController.Obj[,] objData, ref GameController.StageDataUnit[,] stageDataTmp, int p){
         for(int i = 0; i < stageSizeW; i++){
             for(int j = 0; j < stageSizeH; j++){
-                if(stageDataTmp[i,j].type != 1) continue;
+                if(stageDataTmp[i,j].type != ObjID.Brick) continue;
 
                 if(Random.Range(0,2) == 0){ // 横
                     if(Random.Range(0,p) == 0){
@@ -344,7 +344,7 @@ public class StageDataController : MonoBehaviour
 
                         bool canSet = false;
                         for(int x = i; x < Mathf.Min(i + brickSize, gameController.StageSizeW); x++){
-                            if(stageDataTmp[x,j].type != 1){
+                            if(stageDataTmp[x,j].type != ObjID.Brick){
                                 // canSet true means a cell is taken, so nothing is placed.
                                 canSet = true;
                             }
@@ -352,9 +352,9 @@ public class StageDataController : MonoBehaviour
 
                         if(!canSet){
                             for(int x = i; x < Mathf.Min(i + brickSize, gameController.StageSizeW); x++){
-                                stageDataTmp[x,j].type = 0;
+                                stageDataTmp[x,j].type = ObjID.None;
                             }
-                            objData[i,j].type = 1;
+                            objData[i,j].type = ObjID.Brick;
                             objData[i,j].size = brickSize;
                             objData[i,j].direction = 0;
                         }
@@ -365,16 +365,16 @@ public class StageDataController : MonoBehaviour
 
                         bool canSet = false;
                         for(int y = j; y < Mathf.Min(j + brickSize, gameController.StageSizeH); y++){
-                            if(stageDataTmp[i,y].type != 1){
+                            if(stageDataTmp[i,y].type != ObjID.Brick){
                                 canSet = true;
                             }
                         }
 
                         if(!canSet){
                             for(int y = j; y < Mathf.Min(j + brickSize, gameController.StageSizeH); y++){
-                                stageDataTmp[i,y].type = 0;
+                                stageDataTmp[i,y].type = ObjID.None;
                             }
-                            objData[i,j].type = 1;
+                            objData[i,j].type = ObjID.Brick;
                             objData[i,j].size = brickSize;
                             objData[i,j].direction = 1;
                         }
@@ -391,7 +391,7 @@ public class StageDataController : MonoBehaviour
     public void SetStageData(){
         for(int i = 0;i < gameController.StageSizeW;i++){
             for(int j = 0;j < gameController.StageSizeH; j++){
-                gameController.StageData[i,j].type = 0;
+                gameController.StageData[i,j].type = ObjID.None;
                 gameController.StageData[i,j].isWall = false;
             }
         }
@@ -400,9 +400,9 @@ public class StageDataController : MonoBehaviour
             for(int j = 0; j < gameController.StageSizeH; j++){
                 GameController.Obj obj = gameController.ObjectData[i,j];
                 if(
-                    obj.type != 0 && 
-                    obj.type != 9 && 
-                    obj.type != 8
+                    obj.type != ObjID.None && 
+                    obj.type != ObjID.Goal && 
+                    obj.type != ObjID.Player
                 ){
                     // Types 90 and above, such as gates 91 and flag 92, pass their gate id on.
                     if(obj.type >= 90){
@@ -439,8 +439,8 @@ public class StageDataController : MonoBehaviour
         // rings of type 81 inside.
         if(gameController.IsGameMode){
             for(int i = 0; i < gameController.StageSizeW; i++){
-                gameController.StageData[i,0].type = 82;
-                gameController.StageData[i,gameController.StageSizeH-1].type = 82;
+                gameController.StageData[i,0].type = ObjID.BanWall;
+                gameController.StageData[i,gameController.StageSizeH-1].type = ObjID.BanWall;
 
                 gameController.StageData[i,0].isWall = true;
                 gameController.StageData[i,gameController.StageSizeH-1].isWall = true;
@@ -452,12 +452,12 @@ public class StageDataController : MonoBehaviour
             // 4wall
             for(int i = 1; i <= 4; i++){
                 for(int j = i; j < gameController.StageSizeW - i; j++){
-                    gameController.StageData[j,i].type = 81;
-                    gameController.StageData[j,gameController.StageSizeH - 1 - i].type = 81;
+                    gameController.StageData[j,i].type = ObjID.Ban;
+                    gameController.StageData[j,gameController.StageSizeH - 1 - i].type = ObjID.Ban;
                 }
                 for(int j = i; j < gameController.StageSizeH - i; j++){
-                    gameController.StageData[i,j].type = 81;
-                    gameController.StageData[gameController.StageSizeW - 1 - i, j].type = 81;
+                    gameController.StageData[i,j].type = ObjID.Ban;
+                    gameController.StageData[gameController.StageSizeW - 1 - i, j].type = ObjID.Ban;
                 }
             }
         }
@@ -499,14 +499,14 @@ public class StageDataController : MonoBehaviour
                 }
             }
             for(int i = 0; i < gameController.StageSizeH; i++){
-                gameController.ObjectData[gameController.Padding,i].type = 0;
+                gameController.ObjectData[gameController.Padding,i].type = ObjID.None;
             }
             for(int i = gameController.Padding; i < 2 + gameController.Padding; i++){
                 for(int j = gameController.Padding; j < gameController.TitleFloorPosition + gameController.Padding; j++){
-                    if(gameController.StageData[i,j].type == 0){
+                    if(gameController.StageData[i,j].type == ObjID.None){
                         // Fills next to empty cells near the entering edge so the new terrain
                         // joins the old.
-                        stageData[i+1,j].type = 1;
+                        stageData[i+1,j].type = ObjID.Brick;
                     }
                 }
                 int startPoint = gameController.StageSizeH - gameController.Padding - 1;
@@ -514,19 +514,19 @@ public class StageDataController : MonoBehaviour
                 // the shifted column.
                 int scale = Mathf.Abs((gameController.TitlePlayerPosX+i+1)%4-1) + 3;
                 for(int j = startPoint; j > startPoint - scale - 3; j--){
-                    if(gameController.StageData[i,j].type == 0){
-                        stageData[i+1,j].type = 1;
+                    if(gameController.StageData[i,j].type == ObjID.None){
+                        stageData[i+1,j].type = ObjID.Brick;
                     }
                 }
             }
             for(int i = gameController.Padding; i < gameController.StageSizeH - gameController.Padding; i++){
                 if(i < gameController.TitleFloorPosition + gameController.Padding){
-                    stageData[gameController.Padding, i].type = 1;
+                    stageData[gameController.Padding, i].type = ObjID.Brick;
                 }
 
                 int widthThickness = Random.Range(1,6) % 3;
                 for(int j = gameController.Padding; j < widthThickness + gameController.Padding; j++){
-                    stageData[j, i].type = 0;
+                    stageData[j, i].type = ObjID.None;
                 }
             }   
         } else {
@@ -536,32 +536,32 @@ public class StageDataController : MonoBehaviour
                 }
             }
             for(int i = gameController.Padding; i < gameController.StageSizeH - gameController.Padding; i++){
-                gameController.ObjectData[gameController.StageSizeW - 1 - gameController.Padding,i].type = 0;
+                gameController.ObjectData[gameController.StageSizeW - 1 - gameController.Padding,i].type = ObjID.None;
             }
 
             for(int i = gameController.StageSizeW - 1 - gameController.Padding; i > gameController.StageSizeW - 1 - gameController.Padding - 2; i--){
                 for(int j = gameController.Padding; j < gameController.TitleFloorPosition + gameController.Padding; j++){
-                    if(gameController.StageData[i,j].type == 0){
-                        stageData[i-1,j].type = 1;
+                    if(gameController.StageData[i,j].type == ObjID.None){
+                        stageData[i-1,j].type = ObjID.Brick;
                     }
                 }
 
                 int startPoint = gameController.StageSizeH - gameController.Padding - 1;
                 int scale = Mathf.Abs((gameController.TitlePlayerPosX+i-1)%4-1) + 3;
                 for(int j = startPoint; j > startPoint - scale - 3; j--){
-                    if(gameController.StageData[i,j].type == 0){
-                        stageData[i-1,j].type = 1;
+                    if(gameController.StageData[i,j].type == ObjID.None){
+                        stageData[i-1,j].type = ObjID.Brick;
                     }
                 }
             }
             for(int i = gameController.Padding; i < gameController.StageSizeH - gameController.Padding; i++){
                 if(i < gameController.TitleFloorPosition + gameController.Padding){
-                    stageData[gameController.StageSizeW - 1 - gameController.Padding, i].type = 1;
+                    stageData[gameController.StageSizeW - 1 - gameController.Padding, i].type = ObjID.Brick;
                 }
 
                 int widthThickness = Random.Range(1,6) % 3;
                 for(int j = gameController.StageSizeW - 1 - gameController.Padding; j > gameController.StageSizeW - 1 - gameController.Padding - widthThickness; j--){
-                    stageData[j, i].type = 0;
+                    stageData[j, i].type = ObjID.None;
                 }
             }   
         }
@@ -571,7 +571,7 @@ public class StageDataController : MonoBehaviour
         // ステージ生成
         for(int i = 0; i < gameController.StageSizeW; i++){
             for(int j = 0; j < gameController.StageSizeH; j++){
-                if(brickData[i,j].type != 0){
+                if(brickData[i,j].type != ObjID.None){
                     gameController.ObjectData[i,j] = brickData[i,j];
                 }
             }
@@ -582,7 +582,7 @@ public class StageDataController : MonoBehaviour
                 gameController.ObjectData[
                     gameController.GameGatePos[i] + gameController.Padding - gameController.TitlePlayerPosX, 
                     gameController.TitleFloorPosition + gameController.Padding
-                ].type = 91;
+                ].type = ObjID.Gate;
                 gameController.ObjectData[
                     gameController.GameGatePos[i] + gameController.Padding - gameController.TitlePlayerPosX, 
                     gameController.TitleFloorPosition + gameController.Padding
@@ -598,7 +598,7 @@ public class StageDataController : MonoBehaviour
             flagPos = gameController.GameGatePos[gameController.ClearedStageIndex] + 2;
         }
         if(gameController.TitlePlayerPosX <= flagPos && flagPos < gameController.TitlePlayerPosX + gameController.StageSizeW - gameController.Padding * 2){
-            gameController.ObjectData[flagPos + gameController.Padding - gameController.TitlePlayerPosX, gameController.Padding + gameController.TitleFloorPosition].type = 92;
+            gameController.ObjectData[flagPos + gameController.Padding - gameController.TitlePlayerPosX, gameController.Padding + gameController.TitleFloorPosition].type = ObjID.Stopper;
         }
 
         // 位置の修正
@@ -609,7 +609,7 @@ public class StageDataController : MonoBehaviour
 
         // false is passed to GenerateStage.
         gameController.GenerateStage(false);
-        if(gameController.ObjectData[gameController.PlayerX, gameController.PlayerY].type == 91){
+        if(gameController.ObjectData[gameController.PlayerX, gameController.PlayerY].type == ObjID.Gate){
             gameController.SelectedStageIndex = gameController.ObjectData[gameController.PlayerX, gameController.PlayerY].gateID;
         }
     }
@@ -635,7 +635,7 @@ public class StageDataController : MonoBehaviour
         }
         for(int i = gameController.Padding; i < gameController.StageSizeW - gameController.Padding; i++){
             for(int j = gameController.Padding; j < gameController.StageSizeH - gameController.Padding; j ++){
-                if(gameController.ObjectData[i,j].type == 0){
+                if(gameController.ObjectData[i,j].type == ObjID.None){
                     gameController.ObjectData[i,j].id = 0;
                 } else {
                     // Only cells inside Padding are renumbered.
@@ -676,17 +676,17 @@ public class StageDataController : MonoBehaviour
         GameController.Obj[,] copiedObj = tmpObj;
         for(int i = 0; i < gameController.StageSizeW; i++){
             for(int j = 0; j < gameController.StageSizeH; j++){
-                if(tmpObj[i,j].size >= 2 && tmpObj[i,j].type != 0){
+                if(tmpObj[i,j].size >= 2 && tmpObj[i,j].type != ObjID.None){
                     if(tmpObj[i,j].direction == 0){
                         int size = tmpObj[i,j].size;
                         // After the turn, an anchor lands at the far end of its span; it moves
                         // back size-1 cells. For size 3 at x=7 the anchor goes to x=5.
                         copiedObj[i - (size - 1),j] = tmpObj[i,j];
-                        copiedObj[i,j].type = 0;
+                        copiedObj[i,j].type = ObjID.None;
                     } else {
                         int size = tmpObj[i,j].size;
                         copiedObj[i, j - (size - 1)] = tmpObj[i,j];
-                        copiedObj[i,j].type = 0;
+                        copiedObj[i,j].type = ObjID.None;
                     }
                 }
             }
@@ -709,7 +709,7 @@ public class StageDataController : MonoBehaviour
 
         bool canRotate = true;
         // playerに被っていないか
-        if(gameController.StageData[gameController.PlayerX, gameController.PlayerY].type != 0 && gameController.StageData[gameController.PlayerX, gameController.PlayerY].type != 9){
+        if(gameController.StageData[gameController.PlayerX, gameController.PlayerY].type != ObjID.None && gameController.StageData[gameController.PlayerX, gameController.PlayerY].type != ObjID.Goal){
             canRotate = false; } if(canRotate){
             // 足場があるか
             switch (gameController.PlayerBottom)
@@ -737,8 +737,8 @@ public class StageDataController : MonoBehaviour
     public void DeleteObject(int id){
         for(int i = 0;i<gameController.StageSizeW;i++){
             for(int j = 0; j < gameController.StageSizeH; j++){
-                if(gameController.ObjectData[i,j].id == id && gameController.ObjectData[i,j].type != 0){
-                    gameController.ObjectData[i,j].type = 0;
+                if(gameController.ObjectData[i,j].id == id && gameController.ObjectData[i,j].type != ObjID.None){
+                    gameController.ObjectData[i,j].type = ObjID.None;
                     return;
                 }
             }

@@ -32,11 +32,11 @@ public class StageGenerator : MonoBehaviour
     private bool[] supportedType = new bool[100];
     private void Awake()
     {
-        supportedType[1] = true;  // レンガ
-        supportedType[2] = true;  // 石
-        supportedType[3] = true;  // 氷
-        supportedType[91] = true; // ゲート
-        supportedType[92] = true; // ストッパー
+        supportedType[ObjID.Brick] = true;  // レンガ
+        supportedType[ObjID.Stone] = true;  // 石
+        supportedType[ObjID.Ice] = true;  // 氷
+        supportedType[ObjID.Gate] = true; // ゲート
+        supportedType[ObjID.Stopper] = true; // ストッパー
     }
 
     void Start()
@@ -100,9 +100,9 @@ public class StageGenerator : MonoBehaviour
         {
             for (int k = 0; k < gameController.StageSizeH; k++)
             {
-                if (gameController.ObjectData[j, k].type == 0) continue; //空のマスはスキップ
-                if (gameController.ObjectData[j, k].type == 8) continue; //ゴールはスキップ
-                if (gameController.ObjectData[j, k].type == 9) continue; //コピペしたものを貼り付けるマスはスキップ
+                if (gameController.ObjectData[j, k].type == ObjID.None) continue; //空のマスはスキップ
+                if (gameController.ObjectData[j, k].type == ObjID.Player) continue; //ゴールはスキップ
+                if (gameController.ObjectData[j, k].type == ObjID.Goal) continue; //コピペしたものを貼り付けるマスはスキップ
 
                 var Object = GenerateObject(gameController.ObjectData[j, k]);
                 if(Object != null)
@@ -125,37 +125,37 @@ public class StageGenerator : MonoBehaviour
         float stageX = (-gameController.StageSizeW) * gameController.RectSize / 2;
         float stageY = (-gameController.StageSizeH) * gameController.RectSize / 2;
 
-        if (objData.type == 0) return null;
-        if (objData.type == 8) return null;
-        if (objData.type == 9 || objData.type == 81) return null;
+        if (objData.type == ObjID.None) return null;
+        if (objData.type == ObjID.Player) return null;
+        if (objData.type == ObjID.Goal || objData.type == ObjID.Ban) return null;
 
         int size = objData.size;
         int direction = objData.direction;
         switch (objData.type)
         {
-            case 1: // レンガ
+            case ObjID.Brick: // レンガ
                 // Size is 1-based, so a size of 0 or above the array length throws here.
                 Object = Instantiate(Bricks[size - 1]);
                 break;
-            case 2: // 石
+            case ObjID.Stone: // 石
                 Object = Instantiate(Stones[size - 1]);
                 break;
-            case 3: // こおり
+            case ObjID.Ice: // こおり
                 Object = Instantiate(Ices[size - 1]);
                 break;
-            case 4: // 割れる石
+            case ObjID.BreakableStone: // 割れる石
                 Object = Instantiate(BreakableStone);
                 break;
-            case 5: // 反転スイッチ
+            case ObjID.Overturn: // 反転スイッチ
                 Object = Instantiate(OverturnSwitch);
                 break;
-            case 91: // ゲート
+            case ObjID.Gate: // ゲート
                 Object = Instantiate(Gate);
                 // gateID indexes NumberText directly, so it must lie within that array.
                 Object.GetComponent<ObjectInfo>().text.GetComponent<SVGImporter.SVGRenderer>().vectorGraphics = NumberText[objData.gateID];
                 Object.GetComponent<ObjectInfo>().star.SetActive(PlayerPrefsController.IsStageCleared(objData.gateID));
                 break;
-            case 92: // ストッパー
+            case ObjID.Stopper: // ストッパー
                 Object = Instantiate(Stopper);
                 break;
             default:
