@@ -1007,7 +1007,7 @@ public class PlayerController : MonoBehaviour
                         bool isCanRRotate = true;
 
                         //一回り大きな矩形で調べる
-                        int arrayNx = lcNx - 1;
+                        int rRotateNx = lcNx - 1;
                         int rRotateNy = ny - 1 - (lcNx - lNx);
 
                         int[] searchX = {0, 0, 1, 1};
@@ -1016,7 +1016,7 @@ public class PlayerController : MonoBehaviour
                         int pulsOfArea = 1 + (lcNx - lNx + 1) * (lcNx - lNx + 1);
                         int notDistribution = (lcNx - lNx + 1) * (lcNx - lNx + 1);
 
-                        for (int x = lNx - 1; x <= arrayNx; x++)
+                        for (int x = lNx - 1; x <= rRotateNx; x++)
                         {
                             for (int y = ny - 1; y >= rRotateNy; y--)
                             {
@@ -1030,12 +1030,12 @@ public class PlayerController : MonoBehaviour
 
                                 for (int i = 0; i < 4; i++)
                                 {
-                                    if (pulsOfArea > Dis2(arrayNx + 1, ny - 1, x + searchX[i], y + searchY[i]))
+                                    if (pulsOfArea > Dis2(rRotateNx + 1, ny - 1, x + searchX[i], y + searchY[i]))
                                     {
                                         isCanRRotate = false;
                                     }
 
-                                    if (notDistribution > Dis2(arrayNx + 1, ny - 1, x + searchX[i], y + searchY[i]))
+                                    if (notDistribution > Dis2(rRotateNx + 1, ny - 1, x + searchX[i], y + searchY[i]))
                                     {
                                         isCanRRotate = false;
                                     }
@@ -1046,7 +1046,7 @@ public class PlayerController : MonoBehaviour
                         pulsOfArea = 1 + (rNx - lcNx + 1) * (rNx - lcNx + 1);
                         notDistribution = (rNx - lcNx + 1) * (rNx - lcNx + 1);
                         //Rに回転して突き出ているブロックを調べる
-                        for (int x = arrayNx; x <= rNx; x++)
+                        for (int x = rRotateNx; x <= rNx; x++)
                         {
                             for (int y = ny - 1; y <= ny - 1 + (rNx - lcNx); y++)
                             {
@@ -1059,12 +1059,12 @@ public class PlayerController : MonoBehaviour
                                 if (!rotateData[x, y].isWall) continue;
                                 for (int i = 0; i < 4; i++)
                                 {
-                                    if (pulsOfArea > Dis2(arrayNx + 1, ny - 1, x + searchX[i], y + searchY[i]))
+                                    if (pulsOfArea > Dis2(rRotateNx + 1, ny - 1, x + searchX[i], y + searchY[i]))
                                     {
                                         isCanRRotate = false;
                                     }
 
-                                    if (notDistribution > Dis2(arrayNx + 1, ny - 1, x + searchX[i], y + searchY[i]))
+                                    if (notDistribution > Dis2(rRotateNx + 1, ny - 1, x + searchX[i], y + searchY[i]))
                                     {
                                         isCanRRotate = false;
                                     }
@@ -1081,14 +1081,14 @@ public class PlayerController : MonoBehaviour
 
                         //オブジェクトの移動先のデータを保存する
                         moveObjData.Add(new GameController.MoveObjData(
-                            new GameController.Obj(ObjID.Stone, id, arrayNx, rRotateNy, 1, rNx - lNx + 1, 0, 0),
+                            new GameController.Obj(ObjID.Stone, id, rRotateNx, rRotateNy, 1, rNx - lNx + 1, 0, 0),
                             lcNx, ny - 1, 1, true));
 
                         //元々あった場所を記録する
                         oldObjPos.Add(new GameController.Obj(ObjID.Stone, id, lNx, ny - 1, 0, rNx - lNx + 1, 0, 0));
 
                         ny = rRotateNy + (nx - lNx);
-                        nx = arrayNx - 1;
+                        nx = rRotateNx - 1;
                         // The opposite step to the left tip.
                         gameController.PlayerBottom = (gameController.PlayerBottom + 1) % 4;
                     }
