@@ -45,15 +45,15 @@ public class GestureController : MonoBehaviour
         }
         Vector2 endPos = Input.mousePosition;
         // A move under 30 pixels on both axes counts as a tap and drops the player.
-        bool isRight = Mathf.Abs(firstPos[0] - endPos[0]) > 30; // ピクセル精度でドラッグの判定
+        bool isHorizontal = Mathf.Abs(firstPos[0] - endPos[0]) > 30; // ピクセル精度でドラッグの判定
         bool isVertical = Mathf.Abs(firstPos[1] - endPos[1]) > 30;
-        if (!isRight && !isVertical)
+        if (!isHorizontal && !isVertical)
         {
             gameController.DropPlayer();
             Judging = false;
             yield break;
         }
-        int rightDirection = firstPos[0] < endPos[0] ? +1 : -1;
+        int horizontalDirection = firstPos[0] < endPos[0] ? +1 : -1;
         int verticalDirection = firstPos[1] < endPos[1] ? +1 : -1;
         // Swipes are read relative to the player's bottom side, so the same screen swipe gives a
         // different turn for each orientation.
@@ -62,9 +62,9 @@ public class GestureController : MonoBehaviour
             // Bottom 0: a horizontal swipe turns the player; an upward swipe turns it away from a
             // wall on one side.
             case 0:
-                if (isRight)
+                if (isHorizontal)
                 {
-                    gameController.RotatePlayer(-rightDirection);
+                    gameController.RotatePlayer(-horizontalDirection);
                 }
                 else
                 {
@@ -98,7 +98,7 @@ public class GestureController : MonoBehaviour
                 }
                 else
                 {
-                    if (isRight && rightDirection == -1)
+                    if (isHorizontal && horizontalDirection == -1)
                     {
                         bool isWallTop = gameController.StageData[gameController.PlayerX, gameController.PlayerY + 1].isWall;
                         bool isWallBottom = gameController.StageData[gameController.PlayerX, gameController.PlayerY - 1].isWall;
@@ -118,9 +118,9 @@ public class GestureController : MonoBehaviour
                 break;
             // Bottom 2 mirrors case 0 with the turn signs flipped.
             case 2:
-                if (isRight)
+                if (isHorizontal)
                 {
-                    gameController.RotatePlayer(rightDirection);
+                    gameController.RotatePlayer(horizontalDirection);
                 }
                 else
                 {
@@ -151,7 +151,7 @@ public class GestureController : MonoBehaviour
                 }
                 else
                 {
-                    if (isRight && rightDirection == +1)
+                    if (isHorizontal && horizontalDirection == +1)
                     {
                         bool isWallTop = gameController.StageData[gameController.PlayerX, gameController.PlayerY + 1].isWall;
                         bool isWallBottom = gameController.StageData[gameController.PlayerX, gameController.PlayerY - 1].isWall;
