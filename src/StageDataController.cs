@@ -710,7 +710,9 @@ public class StageDataController : MonoBehaviour
         bool canRotate = true;
         // playerに被っていないか
         if(gameController.StageData[gameController.PlayerX, gameController.PlayerY].type != ObjID.None && gameController.StageData[gameController.PlayerX, gameController.PlayerY].type != ObjID.Goal){
-            canRotate = false; } if(canRotate){
+            canRotate = false;
+        }
+        if(canRotate){
             // 足場があるか
             switch (gameController.PlayerBottom)
             {
