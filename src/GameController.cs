@@ -71,6 +71,7 @@ public class GameController : MonoBehaviour
     public Button SettingButton;
 
     /* 外部のスクリプト */
+    // These are all fetched from this same GameObject in AttachThisToOtherScript.
     StageGenerator stageGenerator;
     StageDataController stageDataController;
     PlayerController playerController;
@@ -79,9 +80,6 @@ public class GameController : MonoBehaviour
     GestureController gestureController;
     SettingController settingController;
     GameUIController gameUIController;
-    /// <summary>
-    /// These are all fetched from this same GameObject in AttachThisToOtherScript.
-    /// </summary>
     TitleUIController titleUIController;
     PlayerPrefsController prefsController;
     SoundController soundController;
