@@ -151,7 +151,7 @@ public class Scene
     }
 
     /// <summary>Steps frames until no coroutine runs.</summary>
-    string Settle()
+    public string Settle()
     {
         int frames = 0;
         do Engine.Frame(); while (Engine.Busy && ++frames < FrameCap);

@@ -15,7 +15,7 @@ public class StageTests
         // Turned in quick succession, the eyes end on the last turn's side.
         scene.Tap(scene.Game.TurnRightButton);
         scene.Tap(scene.Game.TurnLeftButton);
-        while (Engine.Busy) Engine.Frame();
+        scene.Settle();
         Assert.Equal(180, scene.Game.PlayerEyeDirection);
         // Past the platform's end the player rounds the corner onto its side.
         Assert.Contains("player 16,10 bottom 3", scene.Do(Times(7, Right)));

@@ -81,7 +81,7 @@ public class TitleTests
         var objects = game.AllObjects;
         var cells = Enumerable.Range(game.Padding, game.StageSizeW - 2 * game.Padding)
             .SelectMany(x => Enumerable.Range(game.Padding, game.StageSizeH - 2 * game.Padding).Select(y => (x, y)))
-            .Where(c => game.ObjectData[c.x, c.y].type != 0 && game.ObjectData[c.x, c.y].id > 0)
+            .Where(c => game.ObjectData[c.x, c.y].type != ObjID.None && game.ObjectData[c.x, c.y].id > 0)
             .ToDictionary(c => c, c => objects[game.ObjectData[c.x, c.y].id]);
         UnityEngine.Object.Destroy(objects[0]);
         Engine.Frame();
